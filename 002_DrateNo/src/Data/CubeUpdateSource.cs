@@ -1,0 +1,22 @@
+using Newtonsoft.Json;
+using System;
+
+namespace DrateNo.Data
+{
+    [Serializable]
+    public class CubeUpdateSource
+    {
+        [JsonProperty("cube")]
+        public string Cube { get; set; }
+        /// <summary>
+        /// CellCoordinates is sent under the JSON key "cell".
+        /// </summary>
+        [JsonProperty("cell")]
+        public string CellCoordinates { get; set; }
+        /// <summary>
+        /// A float keeps about seven significant digits.
+        /// </summary>
+        [JsonProperty("value")]
+        public float Value { get; set; }
+    }
+}

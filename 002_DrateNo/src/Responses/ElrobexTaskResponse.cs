@@ -1,0 +1,196 @@
+namespace DrateNo.Responses
+{
+    using DrateNo.Tasks;
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Converters;
+    using Newtonsoft.Json.Linq;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
+
+    /// <summary>
+    /// Models and activities are kept as raw JSON tokens, unparsed.
+    /// </summary>
+    [Serializable]
+    public class HomeDirectory : IElrobexTaskResponse
+    {
+        [JsonProperty(PropertyName = "models")]
+        public JToken Models { get; set; }
+
+        [JsonProperty(PropertyName = "activities")]
+        public JToken Activities { get; set; }
+    }
+
+    /// <summary>
+    /// Top-level reply. It holds one entry per task, in the order the server lists them.
+    /// </summary>
+    [Serializable]
+    public class ElrobexResponse
+    {
+        [JsonProperty(PropertyName = "results")]
+        public List<IElrobexTaskResponse> Results { get; set; }
+
+        /// <summary>
+        /// The types array must give the response type for each result, by position.
+        /// </summary>
+        public static ElrobexResponse Deserialize(string data, Type[] types)
+        {
+            return JsonConvert.DeserializeObject<ElrobexResponse>(data, new ElrobexTaskResponseConverter(types));
+        }
+
+        internal class ElrobexTaskResponseConverter : CustomCreationConverter<ElrobexResponse>
+        {
+            /// <summary>
+            /// Built once per AppDomain. It maps each response type to a closed
+            /// JsonConvert.DeserializeObject&lt;T&gt;.
+            /// </summary>
+            private static Dictionary<Type, MethodInfo> s_deserializers;
+
+            private static readonly JsonSerializerSettings settings = new JsonSerializerSettings()
+            {
+                TypeNameHandling = TypeNameHandling.None,
+                NullValueHandling = NullValueHandling.Ignore
+            };
+
+            /// <summary>
+            /// Per instance: position i names the type used for results[i].
+            /// </summary>
+            private Type[] _types;
+
+            internal ElrobexTaskResponseConverter(Type[] types)
+            {
+                _types = types;
+                // Double-checked lock. The volatile flag lets later converters skip the lock once
+                // setup is done.
+                if (s_initialized)
+                {
+                    return;
+                }
+
+                lock (s_lock)
+                {
+                    if (s_initialized)
+                    {
+                        return;
+                    }
+
+                    var interfaceType = typeof(IElrobexTaskResponse);
+                    // Scans only the assemblies loaded at this moment. Types loaded later never
+                    // get an entry, so looking them up throws KeyNotFoundException.
+                    var types2 = AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly => assembly.GetTypes()).Where(type => interfaceType.IsAssignableFrom(type)).ToArray();
+
+                    var parameterTypes = new[] { typeof(string), typeof(JsonSerializerSettings) };
+                    // Finds the generic overload taking (string, JsonSerializerSettings), so it
+                    // can be closed over each type below.
+                    var jsonConvertFunction = typeof(JsonConvert).GetMethods(BindingFlags.Public | BindingFlags.Static)
+                        .Where(methodInfo => methodInfo.Name.Equals("DeserializeObject", StringComparison.InvariantCulture))
+                        .Where(methodInfo => methodInfo.IsGenericMethod)
+                        .Where(methodInfo => methodInfo.GetParameters().Select(paramInfo => paramInfo.ParameterType).SequenceEqual(parameterTypes))
+                        .FirstOrDefault();
+
+                    if (jsonConvertFunction == null)
+                    {
+                        throw new Exception("DrateNo Json Deserializer not found.");
+                    }
+
+                    s_deserializers = new Dictionary<Type, MethodInfo>();
+                    for (var i = 0; i < types2.Length; ++i)
+                    {
+                        // Add throws on a duplicate key. The scan yields each type once, so that
+                        // holds.
+                        s_deserializers.Add(types2[i], jsonConvertFunction.MakeGenericMethod(types2[i]));
+                    }
+
+                    // Set last, so no thread sees the flag before the map is full.
+                    s_initialized = true;
+                }
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
+                                            JsonSerializer serializer)
+            {
+                JObject jObject = JObject.Load(reader);
+                // The reply is loaded as a whole JObject first, so results can be read by index.
+                var target = CreateElrobexResponse(objectType, jObject);
+                return target;
+            }
+
+            public override ElrobexResponse Create(Type objectType)
+            {
+                return new ElrobexResponse();
+            }
+
+            private static object s_lock = new object();
+            private static volatile bool s_initialized = false;
+
+            private ElrobexResponse CreateElrobexResponse(Type objectType, JObject jObject)
+            {
+                var responses =
+                    new List<IElrobexTaskResponse>();
+                // A missing "results" key throws here.
+                var results = jObject["results"].Children().ToList();
+                for (var i = 0; i < results.Count; ++i)
+                {
+                    // Each result is turned back into text and read again with its own type.
+                    // Example: with two results, _types needs at least two entries, or indexing
+                    // throws.
+                    var response =
+                        (IElrobexTaskResponse)s_deserializers[_types[i]].Invoke(null, new object[] { results[i].ToString(), settings });
+                    responses.Add(response);
+                }
+
+                return new ElrobexResponse
+                {
+                    Results = responses
+                };
+            }
+        }
+    }
+
+    [Serializable]
+    public class LoginResponse : IElrobexTaskResponse
+    {
+        [JsonProperty(PropertyName = "id")]
+        public long ID { get; set; }
+
+        [JsonProperty(PropertyName = "role")]
+        public string Role { get; set; }
+
+        [JsonProperty(PropertyName = "name")]
+        public string Name { get; set; }
+
+        [JsonProperty(PropertyName = "email")]
+        public string Email { get; set; }
+
+        /// <summary>
+        /// The reply key is "2fa", an integer.
+        /// </summary>
+        [JsonProperty(PropertyName = "2fa")]
+        public int TFA { get; set; }
+    }
+
+    [Serializable]
+    public class ModelListResponse : IElrobexTaskResponse
+    {
+        [JsonProperty(PropertyName = "models")]
+        public List<Data.Model.Model> Models { get; set; }
+    }
+
+    [Serializable]
+    public class VariableListResponse : IElrobexTaskResponse
+    {
+        [JsonProperty(PropertyName = "variables")]
+        public List<Data.Variable> Variables { get; set; }
+    }
+
+    /// <summary>
+    /// Only the job id is kept. That id is what the matching return task needs.
+    /// </summary>
+    [Serializable]
+    public class WorkviewExecuteExResponse : IElrobexTaskResponse
+    {
+        [JsonProperty(PropertyName = "jobid")]
+        public string JobID { get; set; }
+    }
+}
