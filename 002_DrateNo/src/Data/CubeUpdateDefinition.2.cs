@@ -10,8 +10,7 @@ namespace DrateNo.Data
     /// <summary>
     /// Definition to update on a cube (includes list of updates)
     /// </summary>
-    [System.Serializable]
-    public class CubeUpdateDefinition
+    public partial class CubeUpdateDefinition
     {
         /// <summary>
         /// Collection of updates

@@ -7,7 +7,7 @@ namespace DrateNo.Data
     /// Definition carried by a CubeUpdate task; property names follow the JSON keys it sends.
     /// </summary>
     [Serializable]
-    public class CubeUpdateDefinition
+    public partial class CubeUpdateDefinition
     {
         [JsonProperty("source")]
         public CubeUpdateSource Source { get; set; }

@@ -1,8 +1,8 @@
 using DrateNo.Utility;
-using DrateNo.Utility.JsonConverters;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -265,6 +265,20 @@ namespace DrateNo.Http
         }
 
         /// <summary>
+        /// Return contents of a form encoded HTTP request as a string
+        /// </summary>
+        /// <param name="url">Absolute URL</param>
+        /// <param name="addParameters">Adds the form parameters to the request</param>
+        /// <param name="useInstanceBaseURL">Prefix the URL with the instance URL</param>
+        /// <returns>Response body</returns>
+        public async Task<string> PostAsync(string url, Action<FormRequest> addParameters, bool useInstanceBaseURL = false)
+        {
+            var form = new FormRequest();
+            addParameters(form);
+            return await PostURLEncodedAsync(url, new FormUrlEncodedContent(form.Parameters), useInstanceBaseURL).ConfigureAwait(false);
+        }
+
+        /// <summary>
         /// Return contents of an HTTP request as a string
         /// </summary>
         /// <param name="url">Absolute URL</param>
@@ -447,6 +461,19 @@ namespace DrateNo.Http
             }
 
             return null;
+        }
+    }
+
+    /// <summary>
+    /// Collects the parameters of a form encoded request
+    /// </summary>
+    public sealed class FormRequest
+    {
+        internal List<KeyValuePair<string, string>> Parameters { get; } = new List<KeyValuePair<string, string>>();
+
+        public void AddParameter(string name, string value)
+        {
+            Parameters.Add(new KeyValuePair<string, string>(name, value));
         }
     }
 }

@@ -1,6 +1,6 @@
 namespace DrateNo.Responses
 {
-    using DrateNo.Tasks;
+    using global::DrateNo.Tasks;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
     using Newtonsoft.Json.Linq;

@@ -51,5 +51,10 @@ namespace DrateNo.Responses
     /// </summary>
     public class ElrobexTaskResponse : IElrobexTaskResponse
     {
+        /// <summary>
+        /// The reply's "response" text, as REST routes such as the cell formula send it.
+        /// </summary>
+        [JsonProperty(PropertyName = "response")]
+        public string Response { get; set; }
     }
 }

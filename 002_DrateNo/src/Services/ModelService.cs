@@ -7,22 +7,22 @@ namespace DrateNo.Services
     using System.Linq;
     using System.Threading.Tasks;
 
-    using DrateNo.Responses;
-    using DrateNo.Tasks;
-    using DrateNo.Tasks.Dimension.Hierarchy;
-    using DrateNo.Tasks.Process;
-    using DrateNo.Tasks.Workview;
-    using DrateNo.Http;
-    using DrateNo.Responses.Workview;
-    using DrateNo.Responses.Dimension.Hierarchy;
-    using DrateNo.Responses.Cube.Cell;
-    using DrateNo.Responses.Cube.Formula;
-    using DrateNo.Responses.Cube.Value;
-    using DrateNo.Tasks.Cube.Cell;
-    using DrateNo.Tasks.Cube.Formula;
-    using DrateNo.Tasks.Cube.Value;
-    using DrateNo.Tasks.Dimension.Set;
-    using DrateNo.Responses.Dimension.Set;
+    using global::DrateNo.Responses;
+    using global::DrateNo.Tasks;
+    using global::DrateNo.Tasks.Dimension.Hierarchy;
+    using global::DrateNo.Tasks.Process;
+    using global::DrateNo.Tasks.Workview;
+    using global::DrateNo.Http;
+    using global::DrateNo.Responses.Workview;
+    using global::DrateNo.Responses.Dimension.Hierarchy;
+    using global::DrateNo.Responses.Cube.Cell;
+    using global::DrateNo.Responses.Cube.Formula;
+    using global::DrateNo.Responses.Cube.Value;
+    using global::DrateNo.Tasks.Cube.Cell;
+    using global::DrateNo.Tasks.Cube.Formula;
+    using global::DrateNo.Tasks.Cube.Value;
+    using global::DrateNo.Tasks.Dimension.Set;
+    using global::DrateNo.Responses.Dimension.Set;
 
     /// <summary>
     /// Wraps model-level server tasks. Each method sends one task and returns only the first
@@ -203,7 +203,7 @@ namespace DrateNo.Services
 
         public async Task<global::DrateNo.Responses.Cube.Formula.Get> CubeFormulaGetAsync(string activityID, string cubeID, string modelID, string[] elements)
         {
-            var task = new global::DrateNo.Tasks.Cube.Value.Trace()
+            var task = new global::DrateNo.Tasks.Cube.Formula.Get()
             {
                 ActivityID = activityID,
                 CubeID = cubeID,

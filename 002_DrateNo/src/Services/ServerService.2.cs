@@ -1,8 +1,8 @@
 namespace DrateNo.Services
 {
-    using DrateNo.Http;
-    using DrateNo.Responses;
-    using DrateNo.Tasks;
+    using global::DrateNo.Http;
+    using global::DrateNo.Responses;
+    using global::DrateNo.Tasks;
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
@@ -10,15 +10,8 @@ namespace DrateNo.Services
     /// <summary>
     /// Wraps sign-in, home directory and function list tasks, all over one shared request.
     /// </summary>
-    public class ServerService
+    public partial class ServerService
     {
-        private Request _request;
-
-        public ServerService(Request request)
-        {
-            _request = request;
-        }
-
         /// <summary>
         /// The second factor is optional. Only a non-empty value is sent.
         /// </summary>

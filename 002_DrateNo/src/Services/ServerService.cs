@@ -9,7 +9,7 @@ namespace DrateNo.Services
     /// <summary>
     /// Provides access to endpoints for executing tasks
     /// </summary>
-    public class ServerService
+    public partial class ServerService
     {
         /// <summary>
         /// The base request object

@@ -225,7 +225,7 @@ namespace DrateNo.Data.Workview
                         // The first column set whose principal contains "variance" wins. The
                         // stored formula is the lowercased principal.
                         for (int i = 0; i < job.Workview.Columns.Length; i++) {
-                            if (job.Workview.Columns[i].Members != null && DrateNo.Utility.Utilities.InBounds(job.Workview.Columns[i].Members, colIndex) && job.Workview.Columns[i].Members[colIndex].Principal != null)
+                            if (job.Workview.Columns[i].Members != null && global::DrateNo.Utility.Utilities.InBounds(job.Workview.Columns[i].Members, colIndex) && job.Workview.Columns[i].Members[colIndex].Principal != null)
                             {
                                 var principal = job.Workview.Columns[i].Members[colIndex].Principal.ToLower();
                                 if (principal.Contains("variance")) {
@@ -238,7 +238,7 @@ namespace DrateNo.Data.Workview
                         // The same first-match rule applies for row sets, using the row index.
                         for (int i = 0; i < job.Workview.Rows.Length; i++)
                         {
-                            if (job.Workview.Rows[i].Members != null && DrateNo.Utility.Utilities.InBounds(job.Workview.Rows[i].Members, rowIndex) && job.Workview.Rows[i].Members[rowIndex].Principal != null)
+                            if (job.Workview.Rows[i].Members != null && global::DrateNo.Utility.Utilities.InBounds(job.Workview.Rows[i].Members, rowIndex) && job.Workview.Rows[i].Members[rowIndex].Principal != null)
                             {
                                 var principal = job.Workview.Rows[i].Members[rowIndex].Principal.ToLower();
                                 if (principal.Contains("variance"))

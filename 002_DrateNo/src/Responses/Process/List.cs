@@ -12,6 +12,6 @@ namespace DrateNo.Responses.Process
     public class List : IElrobexTaskResponse
     {
         [JsonProperty("processes")]
-        public List<DrateNo.Data.Process> Processes { get; set; }
+        public List<global::DrateNo.Data.Process> Processes { get; set; }
     }
 }

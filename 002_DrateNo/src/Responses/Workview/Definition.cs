@@ -5,7 +5,7 @@ namespace DrateNo.Responses.Workview
     using System;
     using System.Collections.Generic;
 
-    using DrateNo.Utility;
+    using global::DrateNo.Utility;
 
     /// <summary>
     /// Full view layout. It is read from the server and also sent back whole by the update and

@@ -15,6 +15,22 @@ namespace DrateNo.Responses.Cube.Cell
     }
 
     /// <summary>
+    /// The audit job: its id and status, and the rows it read.
+    /// </summary>
+    [Serializable]
+    public class AuditJob
+    {
+        [JsonProperty("id")]
+        public string ID { get; set; }
+
+        [JsonProperty("status")]
+        public string Status { get; set; }
+
+        [JsonProperty("result")]
+        public AuditResult Result { get; set; }
+    }
+
+    /// <summary>
     /// Audit rows, with flags saying whether a read limit cut the result short.
     /// </summary>
     [Serializable]

@@ -23,6 +23,18 @@ namespace DrateNo.Responses.Functions.List
         public FormulaGroup[] Groups { get; set; }
     }
 
+    /// <summary>
+    /// A named group of formula functions.
+    /// </summary>
+    [Serializable]
+    public class FormulaGroup
+    {
+        [JsonProperty("name")]
+        public string Name { get; set; }
+        [JsonProperty("items")]
+        public FormulaFunction[] Functions { get; set; }
+    }
+
     [Serializable]
     public class FormulaFunction
     {
@@ -34,6 +46,15 @@ namespace DrateNo.Responses.Functions.List
         public string Version { get; set; }
         [JsonProperty("arguments")]
         public FormulaArgument[] Arguments { get; set; }
+    }
+
+    [Serializable]
+    public class FormulaArgument
+    {
+        [JsonProperty("name")]
+        public string Name { get; set; }
+        [JsonProperty("type")]
+        public string Type { get; set; }
     }
 
     /// <summary>
@@ -121,5 +142,17 @@ namespace DrateNo.Responses.Functions.List
                 return "default";
             }
         }
+    }
+
+    /// <summary>
+    /// One argument of a function; the first one's Type gives Function.Type.
+    /// </summary>
+    [Serializable]
+    public class Argument
+    {
+        [JsonProperty("name")]
+        public string Name { get; set; }
+        [JsonProperty("type")]
+        public string Type { get; set; }
     }
 }

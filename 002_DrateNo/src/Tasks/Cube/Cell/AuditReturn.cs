@@ -4,8 +4,8 @@ namespace DrateNo.Tasks.Cube.Cell
     using System;
     using System.Collections.Generic;
 
-    using DrateNo.Http;
-    using DrateNo.Responses;
+    using global::DrateNo.Http;
+    using global::DrateNo.Responses;
     using System.Threading.Tasks;
 
     /// <summary>

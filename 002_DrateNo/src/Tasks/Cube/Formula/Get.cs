@@ -3,13 +3,12 @@ namespace DrateNo.Tasks.Cube.Formula
     using Newtonsoft.Json;
     using System;
 
-    using DrateNo.Http;
-    using DrateNo.Responses;
+    using global::DrateNo.Http;
+    using global::DrateNo.Responses;
     using System.Threading.Tasks;
 
     /// <summary>
-    /// Task sent to the server as "cube.formula.get". It takes no element list, only the model,
-    /// cube and activity.
+    /// Task sent to the server as "cube.formula.get", for the cell that its elements name.
     /// </summary>
     [Serializable]
     public class Get : IElrobexTask
@@ -37,6 +36,12 @@ namespace DrateNo.Tasks.Cube.Formula
 
         [JsonProperty(PropertyName = "activityid")]
         public string ActivityID { get; set; }
+
+        /// <summary>
+        /// One string, as in Trace: the service joins the element names with "|".
+        /// </summary>
+        [JsonProperty(PropertyName = "elements")]
+        public string Elements { get; set; }
 
         public async Task<ElrobexResponse> RunAsync(Request request, string service = "model.service")
         {

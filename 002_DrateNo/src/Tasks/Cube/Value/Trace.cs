@@ -3,8 +3,8 @@ namespace DrateNo.Tasks.Cube.Value
     using Newtonsoft.Json;
     using System;
 
-    using DrateNo.Http;
-    using DrateNo.Responses;
+    using global::DrateNo.Http;
+    using global::DrateNo.Responses;
     using System.Threading.Tasks;
 
     /// <summary>

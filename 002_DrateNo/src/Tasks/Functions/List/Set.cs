@@ -7,7 +7,7 @@ using DrateNo.Http;
 namespace DrateNo.Tasks.Functions.List
 {
     /// <summary>
-    /// The response type is the interface IElrobexTaskResponse, not a concrete class.
+    /// The reply is read as Responses.Functions.List.Set.
     /// </summary>
     [Serializable()]
     public class Set : IElrobexTask
@@ -17,7 +17,7 @@ namespace DrateNo.Tasks.Functions.List
         /// ElrobexResponse.Deserialize can handle.
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]
-        public Type ResponseType => typeof(IElrobexTaskResponse);
+        public Type ResponseType => typeof(Responses.Functions.List.Set);
 
         [Newtonsoft.Json.JsonProperty("task")]
         public string TaskName => "functions.list.set";
