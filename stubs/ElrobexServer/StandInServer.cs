@@ -47,7 +47,6 @@ namespace ElrobexServer
         // Session and access tokens, each with the user it signs in.
         private readonly Dictionary<string, JObject> _sessions = new Dictionary<string, JObject>();
         private readonly Dictionary<string, JObject> _jobs = new Dictionary<string, JObject>();
-        private int _nextId = 1;
 
         public StandInServer(string prefix, string data)
         {
@@ -166,7 +165,7 @@ namespace ElrobexServer
 
         private static string NewToken() => Guid.NewGuid().ToString("N");
 
-        private string NewId(string kind) => kind + "-" + _nextId++;
+        private static string NewId(string kind) => kind + "-" + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         private static long Now() => DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
