@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace ZalmeTro.Treeview
@@ -350,7 +351,7 @@ namespace ZalmeTro.Treeview
             for (int i = 0; i < _nodes.Count; i++)
             {
                 // Depth-first walk with an explicit stack, one root at a time, so deep trees need
-                // no recursion.
+                // no recursion. Children are pushed last first, so they are painted in their order.
                 Stack<ElrobexTreeNode> stack = new Stack<ElrobexTreeNode>();
                 stack.Push(_nodes[i]);
                 while (stack.Count > 0)
@@ -361,7 +362,7 @@ namespace ZalmeTro.Treeview
                     item._treeview = new WeakReference<ElrobexTreeview>(this);
                     if (item._expanded && item._children != null)
                     {
-                        foreach (var child in item._children)
+                        foreach (var child in Enumerable.Reverse(item._children))
                         {
                             // Depth is assigned here during painting, so a node's indent is only
                             // correct once its parent has been walked.
