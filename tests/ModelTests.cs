@@ -82,9 +82,12 @@ namespace Tests
 
             definition.Name = "Sales by region, road bikes";
             definition.Dimensions["product"].Set[0].Element = "Bikes»Road";
+            definition.Titles.Insert(0, "region", new DrateNo.Responses.Workview.Title { Dimension = "region" });
             Assert.True((await Api.Model.WorkviewUpdateAsync("101", "wv-1", definition)).Success);
             var updated = await Api.Model.WorkviewGetAsync("101", "wv-1");
             Assert.Equal("Sales by region, road bikes", updated.Name);
+            Assert.Equal(new[] { "region", "version" }, updated.Titles.Keys);
+            Assert.Equal("Actual", updated.Titles[1].Default.Name);
             Assert.Equal("Bikes»Road", updated.Dimensions["product"].Set[0].Element);
 
             var copy = await Api.Model.WorkviewDuplicateAsync("101", "wv-1", "Copy of sales", null);
