@@ -68,7 +68,7 @@ namespace DrateNo.Utility
 
         IEnumerator<KeyValuePair<TKey, TValue>> IEnumerable<KeyValuePair<TKey, TValue>>.GetEnumerator()
         {
-            foreach (System.Collections.DictionaryEntry entry in (IDictionary)this)
+            foreach (DictionaryEntry entry in (IDictionary)this)
             {
                 yield return new KeyValuePair<TKey, TValue>((TKey)entry.Key, (TValue)entry.Value);
             }
