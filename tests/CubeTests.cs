@@ -149,7 +149,7 @@ namespace Tests
                 Definition = new CubeUpdateDefinition
                 {
                     Updates = new List<CubeUpdateData> { new CubeUpdateData { Elements = RoadNorth.ToList(), Value = "125.5" } },
-                    Source = new CubeUpdateSource { Cube = "sales", CellCoordinates = "South|Helmets|Actual", Value = 25 },
+                    Source = new CubeUpdateSource { Cube = "sales", CellCoordinates = "South|Helmets|Actual", Value = 1234567.89 },
                     Operation = new CubeUpdateOperation { Type = CubeUpdateOperationType.Set }
                 }
             };
@@ -168,13 +168,13 @@ namespace Tests
             Assert.False(response.Results[1].Success);
             Assert.Equal("Cell Total|Helmets|Actual is consolidated and can't be written", response.Results[1].Error);
             Assert.Equal(125.5, await Value(RoadNorth));
-            Assert.Equal(25, await Value("South", "Helmets", "Actual"));
-            Assert.Equal(30 + 25, await Value("Total", "Helmets", "Actual"));
+            Assert.Equal(1234567.89, await Value("South", "Helmets", "Actual"));
+            Assert.Equal(30 + 1234567.89, await Value("Total", "Helmets", "Actual"), 6);
             var trace = await Api.Model.CubeValueTraceAsync("act-1", "sales", "101", new[] { "North", "Bikes", "Actual" });
             Assert.Equal(125.5 + 80, (double)trace.UnmappedFields["value"]);
             var audit = await Api.Model.CubeCellAuditAsync("act-1", "sales", "101", new[] { "South", "Helmets", "Actual" }, null);
             var records = (await Api.Model.CubeCellAuditReturnAsync(audit.JobID)).Job.Result.Records;
-            Assert.Equal(new[] { "18>20", "20>25" }, records.Select(r => r.Original + ">" + r.Modified));
+            Assert.Equal(new[] { "18>20", "20>1234567.89" }, records.Select(r => r.Original + ">" + r.Modified));
         }
 
         [Fact]

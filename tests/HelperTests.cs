@@ -1,6 +1,10 @@
+using System;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using DrateNo.Http;
+using DrateNo.Responses;
 using DrateNo.Utility;
 using DrateNo.v1.Responses.DimensionRoutes;
 using Xunit;
@@ -68,6 +72,22 @@ namespace Tests
             Assert.Equal("HTTP Error - Code: 404, Content: no such model", new HttpError(404, "{\"message\":\"no such model\"}").Message);
             Assert.Equal("HTTP Error - Code: 500", new HttpError(500, "{\"error\":\"x\"}").Message);
             Assert.Equal("HTTP Error - Code: 502", new HttpError(502, "<html>Bad gateway</html>").ToString());
+        }
+
+        [Fact]
+        public void ResponseOfATypeLoadedAfterTheFirstReplyIsRead()
+        {
+            const string reply = "{\"results\":[{\"task\":\"late\",\"result\":\"1\",\"value\":5}]}";
+            ElrobexResponse.Deserialize(reply, new[] { typeof(ElrobexTaskResponse) });
+            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("LateResponses"), AssemblyBuilderAccess.Run)
+                .DefineDynamicModule("LateResponses").DefineType("LateResponse", TypeAttributes.Public, typeof(IElrobexTaskResponse));
+            builder.DefineDefaultConstructor(MethodAttributes.Public);
+            var lateType = builder.CreateType();
+
+            var result = ElrobexResponse.Deserialize(reply, new[] { lateType }).Results.Single();
+
+            Assert.IsType(lateType, result);
+            Assert.Equal(5, (int)result.Fields["value"]);
         }
     }
 }

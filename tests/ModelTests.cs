@@ -128,6 +128,7 @@ namespace Tests
             {
                 for (int r = 0; r < 3; r++)
                 {
+                    Assert.False(grid.Cells[c + 1, r + 1].InHeader);
                     var cell = grid.Cells[c + 1, r + 1].CellData;
                     Assert.Equal(expected[c, r], cell.Value.Number);
                     Assert.Equal(new[] { grid.Cells[0, r + 1].HeaderData.Name, grid.Cells[c + 1, 0].HeaderData.Name, "Actual" }, cell.Elements);

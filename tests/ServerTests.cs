@@ -147,6 +147,7 @@ namespace Tests
             var group = set.Groups.Single();
             Assert.Equal("Dimension Sets", group.GetTitleName);
             Assert.Equal(new[] { "Children", "All Leaves" }, group.Functions.Select(f => f.GetTitleName));
+            // All Leaves comes with no arguments key at all.
             Assert.Equal(new[] { "element", "default" }, group.Functions.Select(f => f.Type));
             var round = formula.Content.Groups.Single().Functions.Single();
             Assert.Equal("ROUND", round.Name);

@@ -13,10 +13,7 @@ namespace DrateNo.Data
         /// </summary>
         [JsonProperty("cell")]
         public string CellCoordinates { get; set; }
-        /// <summary>
-        /// A float keeps about seven significant digits.
-        /// </summary>
         [JsonProperty("value")]
-        public float Value { get; set; }
+        public double Value { get; set; }
     }
 }

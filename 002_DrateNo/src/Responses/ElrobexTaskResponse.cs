@@ -5,6 +5,7 @@ namespace DrateNo.Responses
     using Newtonsoft.Json.Converters;
     using Newtonsoft.Json.Linq;
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
@@ -45,7 +46,9 @@ namespace DrateNo.Responses
             /// Built once per AppDomain. It maps each response type to a closed
             /// JsonConvert.DeserializeObject&lt;T&gt;.
             /// </summary>
-            private static Dictionary<Type, MethodInfo> s_deserializers;
+            private static ConcurrentDictionary<Type, MethodInfo> s_deserializers;
+
+            private static MethodInfo s_jsonConvertFunction;
 
             private static readonly JsonSerializerSettings settings = new JsonSerializerSettings()
             {
@@ -76,9 +79,19 @@ namespace DrateNo.Responses
                     }
 
                     var interfaceType = typeof(IElrobexTaskResponse);
-                    // Scans only the assemblies loaded at this moment. Types loaded later never
-                    // get an entry, so looking them up throws KeyNotFoundException.
-                    var types2 = AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly => assembly.GetTypes()).Where(type => interfaceType.IsAssignableFrom(type)).ToArray();
+                    // Scans the assemblies loaded at this moment, skipping the types an assembly
+                    // cannot load. Types loaded later get their entry when first read.
+                    var types2 = AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly =>
+                    {
+                        try
+                        {
+                            return assembly.GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException e)
+                        {
+                            return e.Types.Where(type => type != null).ToArray();
+                        }
+                    }).Where(type => interfaceType.IsAssignableFrom(type)).ToArray();
 
                     var parameterTypes = new[] { typeof(string), typeof(JsonSerializerSettings) };
                     // Finds the generic overload taking (string, JsonSerializerSettings), so it
@@ -94,12 +107,12 @@ namespace DrateNo.Responses
                         throw new Exception("DrateNo Json Deserializer not found.");
                     }
 
-                    s_deserializers = new Dictionary<Type, MethodInfo>();
+                    s_jsonConvertFunction = jsonConvertFunction;
+                    s_deserializers = new ConcurrentDictionary<Type, MethodInfo>();
                     for (var i = 0; i < types2.Length; ++i)
                     {
-                        // Add throws on a duplicate key. The scan yields each type once, so that
-                        // holds.
-                        s_deserializers.Add(types2[i], jsonConvertFunction.MakeGenericMethod(types2[i]));
+                        // The scan yields each type once, so no key is added twice.
+                        s_deserializers.TryAdd(types2[i], jsonConvertFunction.MakeGenericMethod(types2[i]));
                     }
 
                     // Set last, so no thread sees the flag before the map is full.
@@ -136,7 +149,7 @@ namespace DrateNo.Responses
                     // Example: with two results, _types needs at least two entries, or indexing
                     // throws.
                     var response =
-                        (IElrobexTaskResponse)s_deserializers[_types[i]].Invoke(null, new object[] { results[i].ToString(), settings });
+                        (IElrobexTaskResponse)s_deserializers.GetOrAdd(_types[i], type => s_jsonConvertFunction.MakeGenericMethod(type)).Invoke(null, new object[] { results[i].ToString(), settings });
                     responses.Add(response);
                 }
 

@@ -253,7 +253,7 @@ namespace DrateNo.Data.Workview
                         cells[colIndex + missingColumnOffset, rowIndex + missingRowOffset] = new TransformedCell()
                         {
                             CellData = job.Workview.UnmappedFields[$"c{originalColumn}r{originalRow}"].ToObject<Responses.Workview.Cell>(),
-                            InHeader = colIndex <= missingColumns || rowIndex <= missingRows || colIndex < job.Workview.Columns.Length || rowIndex < job.Workview.Rows.Length,
+                            InHeader = false,
                             OriginalColumn = originalColumn,
                             OriginalRow = originalRow,
                             ColumnFormula = columnFormula,

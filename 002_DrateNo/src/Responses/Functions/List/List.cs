@@ -134,9 +134,8 @@ namespace DrateNo.Responses.Functions.List
         {
             get
             {
-                // Throws NullReferenceException when Arguments is null, which happens when the
-                // reply has no "arguments" key.
-                if (Arguments.Length > 0 && !string.IsNullOrEmpty(Arguments[0].Type))
+                // Arguments is null when the reply has no "arguments" key.
+                if (Arguments != null && Arguments.Length > 0 && !string.IsNullOrEmpty(Arguments[0].Type))
                     return Arguments[0].Type.ToLower();
 
                 return "default";

@@ -28,14 +28,14 @@ namespace DrateNo.v1.Requests.Models
         {
             // The alias query is added only when alias is non-empty, so null and "" both fetch
             // without it.
-            return JsonConvert.DeserializeObject<Element[]>(await api.Request.GetAsync($"api/v1/model/{modelId}/dimension/{dimensionId}/hierarchy/{hierarchyId}{(string.IsNullOrEmpty(alias) ? "" : "?alias=" + alias)}", true, false).ConfigureAwait(false));
+            return JsonConvert.DeserializeObject<Element[]>(await api.Request.GetAsync($"api/v1/model/{modelId}/dimension/{dimensionId}/hierarchy/{hierarchyId}{(string.IsNullOrEmpty(alias) ? "" : "?alias=" + Uri.EscapeDataString(alias))}", true, false).ConfigureAwait(false));
         }
 
         public static async Task<TreeNode<Element>> GetElementsTree(this DrateNo api, string modelId, string dimensionId, string hierarchyId, string alias = null)
         {
             // Sends the same request as GetElementsFlat. BuildTree then depends on the response
             // listing each parent before its children, with Depth rising by at most one step.
-            return ElementUtilities.BuildTree(JsonConvert.DeserializeObject<Element[]>(await api.Request.GetAsync($"api/v1/model/{modelId}/dimension/{dimensionId}/hierarchy/{hierarchyId}{(string.IsNullOrEmpty(alias) ? "" : "?alias=" + alias)}", true, false).ConfigureAwait(false)));
+            return ElementUtilities.BuildTree(JsonConvert.DeserializeObject<Element[]>(await api.Request.GetAsync($"api/v1/model/{modelId}/dimension/{dimensionId}/hierarchy/{hierarchyId}{(string.IsNullOrEmpty(alias) ? "" : "?alias=" + Uri.EscapeDataString(alias))}", true, false).ConfigureAwait(false)));
         }
     }
 }
