@@ -115,12 +115,16 @@ namespace Tests
             Raise(list, "OnMouseWheel", Mouse(MouseButtons.None, 10, 10, 600));
             Assert.Equal(0, scroll.Value);
 
+            // Scrolled to the bottom, rows that are removed let the rest move down with the range.
+            Raise(list, "OnMouseWheel", Mouse(MouseButtons.None, 10, 10, -12000));
             list.ItemRemove(list.Items[1]);
+            Assert.Equal(200 - 3, list.Items.Last().Bottom);
             list.ItemRemove(0);
             Assert.Equal(new[] { "c1", "c2", "c3", "c4", "c5" }, Codes(list));
             Assert.True(scroll.Visible);
             list.ItemRemove(4);
             Assert.False(scroll.Visible);
+            Assert.Equal(3, list.Items[0].Top);
             Assert.Equal(300 - 6 - 2, list.Items[0].Width);
 
             list.ItemRemove(4);
@@ -285,6 +289,10 @@ namespace Tests
             Assert.Equal(lines, scroll.Value);
             Click(tree, 60, 8);
             Assert.Equal(new[] { "Europe", "North", "South", "Lisbon", "Asia", "Region 0", "Region 1" }[lines], tree.SelectedNodes.Single().Text);
+
+            tree.SetExpand(false);
+            tree.Refresh();
+            Assert.Equal(1, europe.VisibleSize);
         }
 
         [Fact]
@@ -295,7 +303,8 @@ namespace Tests
             tree.Refresh();
             string[] Selected() => tree.SelectedNodes.Select(n => n.Text).ToArray();
 
-            Click(tree, 60, 16 + 8);
+            // Row 1 runs from y 20 to 36, under the 4-pixel top padding.
+            Click(tree, 60, 16 + 18);
             Assert.Equal(new[] { "North" }, Selected());
             HoldCtrl(true);
             Click(tree, 60, 2 * 16 + 8);
@@ -315,6 +324,17 @@ namespace Tests
             Raise(tree, "OnMouseMove", Mouse(MouseButtons.Left, 62, 3 * 16 + 7));
             Raise(tree, "OnMouseUp", Mouse(MouseButtons.Left, 62, 3 * 16 + 7));
             Assert.Equal(new[] { "Lisbon" }, Selected());
+
+            // Removing Europe takes Lisbon out of the selection, and the rows it left are empty.
+            tree.Remove(europe);
+            tree.Refresh();
+            Assert.Empty(Selected());
+            Click(tree, 60, 3 * 16 + 8);
+            Assert.Empty(Selected());
+            Click(tree, 60, 8);
+            Assert.Equal(new[] { "Asia" }, Selected());
+            tree.Clear();
+            Assert.Empty(Selected());
         }
 
         [Fact]

@@ -167,19 +167,22 @@ namespace ZalmeTro
                 itemWidth = this.Size.Width - horizontalPadding * 2 - vScroll.Width;
             }
 
+            // The scroll value is first brought within the range set below, so the rows are
+            // placed with the value that the scrollbar keeps.
+            int scrollValue = totalHeight > Height ? Math.Min(vScroll.Value, totalHeight - Height) : 0;
             int nextHeight = verticalPadding;
             positionalIndexes.Clear();
             for (int i = 0; i < this.items.Count; i++)
             {
                 var item = this.items[i];
-                item.Location = new Point(3, nextHeight - vScroll.Value);
+                item.Location = new Point(3, nextHeight - scrollValue);
                 item.Size = new Size(itemWidth, itemHeight);
                 nextHeight += itemHeight + verticalItemPadding;
 
                 // Records the bottom edge of row i in control coordinates; IndicatorPosition
                 // compares the drag Y against these, so it must be rebuilt whenever rows move or
                 // scroll.
-                positionalIndexes.Add(nextHeight - vScroll.Value);
+                positionalIndexes.Add(nextHeight - scrollValue);
             }
 
             if (nextHeight > Height)

@@ -54,6 +54,7 @@ namespace ZalmeTro
                 return;
             }
 
+            btn.BackColor = defaultColor;
             btn.FlatAppearance.MouseOverBackColor = hoverColor;
         }
 
@@ -238,8 +239,8 @@ namespace ZalmeTro
             }
 
             parent.CustomDragStart(this);
-            // The label's offset is not added here, unlike in labelName_MouseMove.
-            parent.SetCustomDragPosition(Location.Y + e.Y);
+            // The label's offset is added, as in labelName_MouseMove.
+            parent.SetCustomDragPosition(Location.Y + labelName.Location.Y + e.Y);
         }
 
         private void lblDraggie_MouseDown(object sender, MouseEventArgs e)

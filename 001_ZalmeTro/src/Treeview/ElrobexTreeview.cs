@@ -69,7 +69,7 @@ namespace ZalmeTro.Treeview
                 Invalidate();
             }
         }
-        [DefaultValue(typeof(Color), "Blue"), Description("Color of drag background")]
+        [DefaultValue(typeof(Color), "100, 0, 120, 215"), Description("Color of drag background")]
         public Color DragColor
         {
             get => _dragColor;
@@ -99,7 +99,7 @@ namespace ZalmeTro.Treeview
                 Invalidate();
             }
         }
-        [DefaultValue(typeof(Color), "Blue"), Description("Background color of selected items")]
+        [DefaultValue(typeof(Color), "0, 120, 215"), Description("Background color of selected items")]
         public Color SelectedColor
         {
             get => _selectedColor;
@@ -129,7 +129,7 @@ namespace ZalmeTro.Treeview
                 Invalidate();
             }
         }
-        [DefaultValue(typeof(Color), "Black"), Description("Font Color for selected items")]
+        [DefaultValue(typeof(Color), "White"), Description("Font Color for selected items")]
         public Color SelectedTextColor
         {
             get => _selectedTextColor;
@@ -238,6 +238,20 @@ namespace ZalmeTro.Treeview
         public void Remove(ElrobexTreeNode item)
         {
             _nodes.Remove(item);
+            // The removed node and its descendants leave the selection.
+            foreach (var node in _selectedNodes.ToList())
+            {
+                var ancestor = node;
+                while (ancestor != null && ancestor != item)
+                {
+                    ancestor = ancestor._parent;
+                }
+                if (ancestor != null)
+                {
+                    node.Selected = false;
+                    _selectedNodes.Remove(node);
+                }
+            }
             _invalidateCount = true;
             if (!_updating)
             {
@@ -271,6 +285,7 @@ namespace ZalmeTro.Treeview
             try
             {
                 BeginUpdate();
+                ClearSelection();
                 for (int i = 0; i < _nodes.Count; i++)
                 {
                     _nodes[i].Clear();
@@ -336,11 +351,15 @@ namespace ZalmeTro.Treeview
             // One extra row covers a partly shown last row; for example a height of 150 with rows
             // of 16 gives 9 + 1 = 10 slots.
             var visibleRows = Math.Max(1, Height / _itemHeight) + 1;
-            // The row map is reallocated only when the slot count changes; otherwise stale entries
-            // from an earlier paint stay in place until overwritten.
+            // The row map is reallocated only when the slot count changes; otherwise it is
+            // cleared, so no entry from an earlier paint is left.
             if(_visibleNodes == null || _currentVisibleNodes != visibleRows)
             {
                 _visibleNodes = new VisibleNode[visibleRows];
+            }
+            else
+            {
+                Array.Clear(_visibleNodes, 0, _visibleNodes.Length);
             }
             _currentVisibleNodes = visibleRows;
             var row = 0;
@@ -620,6 +639,11 @@ namespace ZalmeTro.Treeview
                 }
             }
 
+            foreach (var resource in new IDisposable[] { _bgBrush, _textBrush, _selectedTextBrush, _selectedBrush, _draggingBrush, _handleBrush, _linePen, _dashedPen })
+            {
+                resource.Dispose();
+            }
+
             base.OnPaint(e);
         }
 
@@ -659,7 +683,7 @@ namespace ZalmeTro.Treeview
         {
             // The position used is the one saved by the MouseUp before this double-click, since
             // DoubleClick carries no coordinates.
-            var row = (int)Math.Floor(_lastClickedPosition.Y / (double)_itemHeight);
+            var row = (int)Math.Floor((_lastClickedPosition.Y - _paddingY) / (double)_itemHeight);
             if (row < 0 || row > _visibleNodes.Length - 1)
             {
                 ClearSelection();
@@ -709,18 +733,18 @@ namespace ZalmeTro.Treeview
                 {
                     // Rows touched by the rectangle's top are included even if only partly
                     // covered.
-                    double getTop = _selectRect.Top / (double)_itemHeight;
+                    double getTop = (_selectRect.Top - _paddingY) / (double)_itemHeight;
                     var startIndex = Math.Max(0, (int)Math.Floor(getTop));
                     if (startIndex >= _visibleNodes.Length)
                     {
                         startIndex = _visibleNodes.Length - 1;
                     }
 
-                    double getBottom = _selectRect.Bottom / (double)_itemHeight;
+                    double getBottom = (_selectRect.Bottom - _paddingY) / (double)_itemHeight;
                     var endIndex = Math.Max(0, (int)Math.Floor(getBottom));
                     // The bottom row is dropped unless the rectangle reaches more than half way
-                    // into it; for example a bottom of 40 with rows of 16 gives 2.5, so row 2 is
-                    // left out.
+                    // into it; for example a bottom of 44 with rows of 16 under the 4-pixel top
+                    // padding gives 2.5, so row 2 is left out.
                     if (getBottom - endIndex <= 0.5)
                     {
                         endIndex--;
@@ -767,7 +791,7 @@ namespace ZalmeTro.Treeview
                     _dragging = false;
                     Invalidate();
                 }
-                var row = (int)Math.Floor(e.Y / (double)_itemHeight);
+                var row = (int)Math.Floor((e.Y - _paddingY) / (double)_itemHeight);
                 if (row < 0 || row > _visibleNodes.Length - 1)
                 {
                     ClearSelection();
@@ -881,7 +905,7 @@ namespace ZalmeTro.Treeview
             _startDrag = e.Location;
             _mouseDownNode = null;
             _isDragDropping = false;
-            var row = (int)Math.Floor(e.Y / (double)_itemHeight);
+            var row = (int)Math.Floor((e.Y - _paddingY) / (double)_itemHeight);
             if (row < 0 || row > _visibleNodes.Length - 1)
             {
                 return;
@@ -1097,13 +1121,14 @@ namespace ZalmeTro.Treeview
                 _visibleSize = CalculateSize();
             }
             /// <summary>
-            /// Counts this node plus all visible descendants; a collapsed or childless node counts
-            /// as 1 and leaves its stored size unchanged.
+            /// Counts this node plus all visible descendants and stores it; a collapsed or
+            /// childless node counts as 1.
             /// </summary>
             protected internal int CalculateSize()
             {
                 if (_children == null || _children.Count == 0 || !_expanded)
                 {
+                    _visibleSize = 1;
                     return 1;
                 }
                 var size = 1;
