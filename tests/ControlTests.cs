@@ -313,7 +313,7 @@ namespace Tests
             Assert.Equal(new[] { "South" }, Selected());
             HoldCtrl(false);
 
-            // A band from the right of row 0 down to half way into row 2 takes rows 0 and 1.
+            // A band from the right of row 0 down to a quarter of the way into row 2 takes rows 0 and 1.
             Raise(tree, "OnMouseDown", Mouse(MouseButtons.Left, 150, 2));
             Raise(tree, "OnMouseMove", Mouse(MouseButtons.Left, 40, 40));
             Raise(tree, "OnMouseUp", Mouse(MouseButtons.Left, 40, 40));
