@@ -43,8 +43,8 @@ namespace DrateNo.Responses
         internal class ElrobexTaskResponseConverter : CustomCreationConverter<ElrobexResponse>
         {
             /// <summary>
-            /// Built once per AppDomain. It maps each response type to a closed
-            /// JsonConvert.DeserializeObject&lt;T&gt;.
+            /// Built once per AppDomain, and given each type first read after that. It maps each
+            /// response type to a closed JsonConvert.DeserializeObject&lt;T&gt;.
             /// </summary>
             private static ConcurrentDictionary<Type, MethodInfo> s_deserializers;
 
