@@ -143,11 +143,9 @@ namespace DrateNo.Http
             // UriFormatException before anything is sent.
             var request = new HttpRequestMessage(HttpMethod.Post, new Uri((useInstanceBaseURL ? (InstanceURL + url) : (url))));
             request.Content = content;
-            request.Method = HttpMethod.Post;
             content.Headers.ContentType = new MediaTypeHeaderValue("application/x-www-form-urlencoded");
             request.Headers.Add("Accept", "application/json");
 
-#pragma warning disable CS0612
             // When a JWT is set, the bearer token takes precedence and the session header is left
             // out. The session header is sent only when no JWT is set.
             if (_jwtToken != null)
@@ -158,13 +156,11 @@ namespace DrateNo.Http
             {
                 request.Headers.Add("ELROBEX-Authentication", _elrobexToken);
             }
-#pragma warning restore CS0612
 
             using (HttpResponseMessage response = await _client.SendAsync(request).ConfigureAwait(false))
             {
                 if (response.IsSuccessStatusCode && response.Content != null)
                 {
-#pragma warning disable CS0612
                     // The session token is taken from the response only while none is held, so the
                     // first value received is kept until SetToken replaces it.
                     if (string.IsNullOrEmpty(_elrobexToken) && response.Headers.Contains("x-Elrobex-token"))
@@ -175,7 +171,6 @@ namespace DrateNo.Http
                             _elrobexToken = tokens[0];
                         }
                     }
-#pragma warning restore CS0612
 
                     return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 }
@@ -207,9 +202,7 @@ namespace DrateNo.Http
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, builtUri);
             request.Content = content;
             request.Headers.Add("Accept", "application/json");
-            request.Method = HttpMethod.Post;
 
-#pragma warning disable CS0612
             if (_jwtToken != null)
             {
                 request.Headers.Add("Authorization", "Bearer " + _jwtToken.AccessToken);
@@ -218,13 +211,11 @@ namespace DrateNo.Http
             {
                 request.Headers.Add("ELROBEX-Authentication", _elrobexToken);
             }
-#pragma warning restore CS0612
 
             using (HttpResponseMessage response = await _client.SendAsync(request).ConfigureAwait(false))
             {
                 if (response.IsSuccessStatusCode && response.Content != null)
                 {
-#pragma warning disable CS0612
                     if (string.IsNullOrEmpty(_elrobexToken) && response.Headers.Contains("x-Elrobex-token"))
                     {
                         string[] tokens = response.Headers.GetValues("x-Elrobex-token").ToArray();
@@ -233,7 +224,6 @@ namespace DrateNo.Http
                             _elrobexToken = tokens[0];
                         }
                     }
-#pragma warning restore CS0612
 
                     return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 }
@@ -291,7 +281,6 @@ namespace DrateNo.Http
             HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, builtUri);
             request.Headers.Add("Accept", "application/json");
 
-#pragma warning disable CS0612
             if (_jwtToken != null)
             {
                 request.Headers.Add("Authorization", "Bearer " + _jwtToken.AccessToken);
@@ -300,13 +289,11 @@ namespace DrateNo.Http
             {
                 request.Headers.Add("ELROBEX-Authentication", _elrobexToken);
             }
-#pragma warning restore CS0612
 
             using (HttpResponseMessage response = await _client.SendAsync(request).ConfigureAwait(false))
             {
                 if (response.IsSuccessStatusCode && response.Content != null)
                 {
-#pragma warning disable CS0612
                     if (string.IsNullOrEmpty(_elrobexToken) && response.Headers.Contains("x-Elrobex-token"))
                     {
                         string[] tokens = response.Headers.GetValues("x-Elrobex-token").ToArray();
@@ -315,7 +302,6 @@ namespace DrateNo.Http
                             _elrobexToken = tokens[0];
                         }
                     }
-#pragma warning restore CS0612
                     return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
                 }
                 else
@@ -398,8 +384,6 @@ namespace DrateNo.Http
 
                 request.Headers.Add("Accept", "application/json");
 
-                request.Method = HttpMethod.Post;
-
                 using (HttpResponseMessage response = await _client.SendAsync(request).ConfigureAwait(false))
                 {
                     if (response.IsSuccessStatusCode && response.Content != null)
@@ -434,7 +418,6 @@ namespace DrateNo.Http
             request.Headers.Add("Accept", "application/json");
             // The expired access token is sent along with the refresh token.
             request.Headers.Add("Authorization", "Bearer " + jwtToken.AccessToken);
-            request.Method = HttpMethod.Post;
 
             using (HttpResponseMessage response = await _client.SendAsync(request).ConfigureAwait(false))
             {

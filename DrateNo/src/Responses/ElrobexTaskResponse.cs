@@ -81,7 +81,7 @@ namespace DrateNo.Responses
                     var interfaceType = typeof(IElrobexTaskResponse);
                     // Scans the assemblies loaded at this moment, skipping the types an assembly
                     // cannot load. Types loaded later get their entry when first read.
-                    var types2 = AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly =>
+                    var responseTypes = AppDomain.CurrentDomain.GetAssemblies().SelectMany(assembly =>
                     {
                         try
                         {
@@ -109,10 +109,10 @@ namespace DrateNo.Responses
 
                     s_jsonConvertFunction = jsonConvertFunction;
                     s_deserializers = new ConcurrentDictionary<Type, MethodInfo>();
-                    for (var i = 0; i < types2.Length; ++i)
+                    for (var i = 0; i < responseTypes.Length; ++i)
                     {
                         // The scan yields each type once, so no key is added twice.
-                        s_deserializers.TryAdd(types2[i], jsonConvertFunction.MakeGenericMethod(types2[i]));
+                        s_deserializers.TryAdd(responseTypes[i], jsonConvertFunction.MakeGenericMethod(responseTypes[i]));
                     }
 
                     // Set last, so no thread sees the flag before the map is full.
@@ -125,8 +125,7 @@ namespace DrateNo.Responses
             {
                 JObject jObject = JObject.Load(reader);
                 // The reply is loaded as a whole JObject first, so results can be read by index.
-                var target = CreateElrobexResponse(objectType, jObject);
-                return target;
+                return CreateElrobexResponse(objectType, jObject);
             }
 
             public override ElrobexResponse Create(Type objectType)

@@ -55,9 +55,7 @@ namespace DrateNo.Services
             // deserialized a second time.
             var task = JsonConvert.DeserializeObject<ElrobexTaskResponse>(response);
 
-            var cell = JsonConvert.DeserializeObject<string>(task.Response);
-
-            return cell;
+            return JsonConvert.DeserializeObject<string>(task.Response);
         }
     }
 }

@@ -119,10 +119,8 @@ namespace DrateNo.Tasks
 		/// <returns></returns>
 		public async Task<string> PostAsync(string url, Request request, bool useInstanceBaseURL = false)
 		{
-			string elrobex_request = ToJson();
-			string response = await request.PostAsync(url, elrobex_request, useInstanceBaseURL).ConfigureAwait(false);
 			// The raw reply is kept on the instance; each post overwrites it.
-			_response = response;
+			_response = await request.PostAsync(url, ToJson(), useInstanceBaseURL).ConfigureAwait(false);
 			return _response;
 		}
 
@@ -137,8 +135,7 @@ namespace DrateNo.Tasks
 			string json = await this.PostAsync(url, request, useInstanceBaseURL).ConfigureAwait(false);
 			// _types gives the type for each reply in task order. A mismatch in count or order
 			// would mis-type the replies.
-			ElrobexResponse o = ElrobexResponse.Deserialize(json, _types);
-			return o;
+			return ElrobexResponse.Deserialize(json, _types);
 		}
 
 		/// <summary>
