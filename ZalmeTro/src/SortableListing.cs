@@ -175,7 +175,7 @@ namespace ZalmeTro
             for (int i = 0; i < this.items.Count; i++)
             {
                 var item = this.items[i];
-                item.Location = new Point(3, nextHeight - scrollValue);
+                item.Location = new Point(horizontalPadding, nextHeight - scrollValue);
                 item.Size = new Size(itemWidth, itemHeight);
                 nextHeight += itemHeight + verticalItemPadding;
 
@@ -356,16 +356,9 @@ namespace ZalmeTro
             // dropped in slot 4 ends up at index 3.
             int newDragIndex = itemIndex < lastDragIndex ? lastDragIndex - 1 : lastDragIndex;
 
-            bool moveUnneeded = false;
-
             // Dropping into the row's own slot, or into the slot just below it, leaves the order
             // unchanged, so no move event is raised.
             if (newDragIndex == itemIndex)
-            {
-                moveUnneeded = true;
-            }
-
-            if (moveUnneeded)
             {
                 draggie = null;
                 ItemsReposition();

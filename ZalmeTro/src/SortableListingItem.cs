@@ -143,8 +143,6 @@ namespace ZalmeTro
 
         private void SortableListingItem_Paint(object sender, PaintEventArgs e)
         {
-            RectangleF rect = new RectangleF(0f, 0, Width, Height);
-
             using (var path = RoundedRectangle.Create(0, 0, Width, Height, 3))
             {
                 using (Brush brush = new SolidBrush(color))

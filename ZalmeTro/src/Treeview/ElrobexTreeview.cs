@@ -428,20 +428,19 @@ namespace ZalmeTro.Treeview
                     // line from the row above.
                     if (!isChild)
                     {
-                        var depth = item._visibleSize;
                         if (firstNode)
                         {
                             DrawLine(e.Graphics, _dashedPen, lineX,
                                 lineY,
                                 lineX,
-                                lineY + (_itemHeight * depth) - _itemHeight);
+                                lineY + (_itemHeight * item._visibleSize) - _itemHeight);
                         }
                         else
                         {
                             DrawLine(e.Graphics, _dashedPen, lineX,
                                 lineY - _itemHeight,
                                 lineX,
-                                lineY + (_itemHeight * depth) - _itemHeight);
+                                lineY + (_itemHeight * item._visibleSize) - _itemHeight);
                         }
                     }
                     else
@@ -450,11 +449,10 @@ namespace ZalmeTro.Treeview
                         // only child draws a short stub from the row above down to its own centre.
                         if (item._parent._children.Count > 1)
                         {
-                            var depth = item._visibleSize;
                             DrawLine(e.Graphics, _dashedPen, lineX,
                                 lineY - _itemHeight,
                                 lineX,
-                                lineY + (_itemHeight * depth) - _itemHeight);
+                                lineY + (_itemHeight * item._visibleSize) - _itemHeight);
                         }
                         else if (item._parent._children.Count == 1)
                         {
@@ -544,9 +542,8 @@ namespace ZalmeTro.Treeview
             }
             for (var i = 0; i < renderingTrunk.Count; i++)
             {
-                if (renderingTrunk[i] is RenderableString)
+                if (renderingTrunk[i] is RenderableString realString)
                 {
-                    var realString = (RenderableString)renderingTrunk[i];
                     e.Graphics.FillRectangle(_bgBrush, new Rectangle(realString.X, realString.Y, realString.Width, realString.Height));
                     if (realString.Selected)
                     {
@@ -567,15 +564,13 @@ namespace ZalmeTro.Treeview
                         e.Graphics.DrawString(realString.Text, Font, _textBrush, new Rectangle(realString.X, realString.Y, realString.Width, realString.Height), CenterFormat);
                     }
                 }
-                else if (renderingTrunk[i] is RenderableImage)
+                else if (renderingTrunk[i] is RenderableImage realImage)
                 {
-                    var realImage = (RenderableImage)renderingTrunk[i];
                     e.Graphics.FillRectangle(_bgBrush, new Rectangle(realImage.X, realImage.Y, ImageList.ImageSize.Width, ImageList.ImageSize.Height));
                     ImageList.Draw(e.Graphics, realImage.X, realImage.Y, realImage.ImageIndex);
                 }
-                else if (renderingTrunk[i] is RenderableBox)
+                else if (renderingTrunk[i] is RenderableBox realBox)
                 {
-                    var realBox = (RenderableBox)renderingTrunk[i];
                     DrawBox(realBox.X, realBox.Y, e.Graphics, realBox.Expanded, realBox.Blank);
                 }
             }
@@ -733,19 +728,19 @@ namespace ZalmeTro.Treeview
                 {
                     // Rows touched by the rectangle's top are included even if only partly
                     // covered.
-                    double getTop = (_selectRect.Top - _paddingY) / (double)_itemHeight;
-                    var startIndex = Math.Max(0, (int)Math.Floor(getTop));
+                    double top = (_selectRect.Top - _paddingY) / (double)_itemHeight;
+                    var startIndex = Math.Max(0, (int)Math.Floor(top));
                     if (startIndex >= _visibleNodes.Length)
                     {
                         startIndex = _visibleNodes.Length - 1;
                     }
 
-                    double getBottom = (_selectRect.Bottom - _paddingY) / (double)_itemHeight;
-                    var endIndex = Math.Max(0, (int)Math.Floor(getBottom));
+                    double bottom = (_selectRect.Bottom - _paddingY) / (double)_itemHeight;
+                    var endIndex = Math.Max(0, (int)Math.Floor(bottom));
                     // The bottom row is dropped unless the rectangle reaches more than half way
                     // into it; for example a bottom of 44 with rows of 16 under the 4-pixel top
                     // padding gives 2.5, so row 2 is left out.
-                    if (getBottom - endIndex <= 0.5)
+                    if (bottom - endIndex <= 0.5)
                     {
                         endIndex--;
                     }
@@ -994,13 +989,13 @@ namespace ZalmeTro.Treeview
             {
                 g.FillRectangle(_handleBrush, new Rectangle(x, y, BOX_SIZE, BOX_SIZE));
                 g.DrawRectangle(_linePen, new Rectangle(x, y, BOX_SIZE, BOX_SIZE));
-                g.DrawLine(_linePen, x + 2, y + 5, x + 8, y + 5);
+                g.DrawLine(_linePen, x + 2, y + BOX_HEIGHT_DIV_2, x + 8, y + BOX_HEIGHT_DIV_2);
                 return;
             }
             g.FillRectangle(_handleBrush, new Rectangle(x, y, BOX_SIZE, BOX_SIZE));
             g.DrawRectangle(_linePen, new Rectangle(x, y, BOX_SIZE, BOX_SIZE));
-            g.DrawLine(_linePen, x + 5, y + 2, x + 5, y + 8);
-            g.DrawLine(_linePen, x + 2, y + 5, x + 8, y + 5);
+            g.DrawLine(_linePen, x + BOX_HEIGHT_DIV_2, y + 2, x + BOX_HEIGHT_DIV_2, y + 8);
+            g.DrawLine(_linePen, x + 2, y + BOX_HEIGHT_DIV_2, x + 8, y + BOX_HEIGHT_DIV_2);
         }
         /// <summary>
         /// A tree item; children, parent and expansion are kept here, and the tree reads them
