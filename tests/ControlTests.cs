@@ -13,7 +13,7 @@ using Node = ZalmeTro.Treeview.ElrobexTreeview.ElrobexTreeNode;
 namespace Tests
 {
     /// <summary>
-    /// Z1–Z5: the controls in a real window (Xvfb), driven by the mouse events their handlers take.
+    /// The controls in a real window (Xvfb), driven by the mouse events their handlers take.
     /// </summary>
     public class ControlTests : IDisposable
     {

@@ -10,7 +10,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// D11–D16, D19 and D20 against the server stand-in.
+    /// Cube audit, formula, trace, values and updates, set evaluation, hierarchies and batched look-ups
+    /// against the server stand-in.
     /// </summary>
     public class CubeTests : StandInTest
     {

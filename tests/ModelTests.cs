@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// D7–D10 and D17 against the server stand-in.
+    /// Models, variables, workviews and processes against the server stand-in.
     /// </summary>
     public class ModelTests : StandInTest
     {

@@ -13,7 +13,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// D1–D6, D18 and D21 against the server stand-in.
+    /// Sign-in, tokens, home directory, catalogues, cell formula, REST routes and raw calls against the
+    /// server stand-in.
     /// </summary>
     public class ServerTests : StandInTest
     {
